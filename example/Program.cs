@@ -10,7 +10,7 @@ using UnityStandardAssets.Utility;
 /// </summary>
 public static class Scene
 {
-    public const float FrameTime = 1f / 60;
+    const float FrameTime = 1f / 60;
 
     /// <summary>
     /// Builds the objects GameManager's CFG_ fields point at, sets those fields by name as the
@@ -53,6 +53,15 @@ public static class Scene
         UnityEngine.Object.EndFrame();
     }
 
+    /// <summary>
+    /// Steps frames for the given number of seconds.
+    /// </summary>
+    public static void Run(GameManager manager, float seconds)
+    {
+        for (int frame = 0; frame < seconds / FrameTime; frame++)
+            Step(manager);
+    }
+
     static void SetField(GameManager manager, string name, object value)
     {
         typeof(GameManager).GetField(name).SetValue(manager, value);
@@ -71,8 +80,7 @@ public static class Program
         int numberOfScreens = args.Length > 0 ? int.Parse(args[0]) : 4;
         float seconds = args.Length > 1 ? float.Parse(args[1]) : 10;
         GameManager manager = Scene.Build(numberOfScreens);
-        for (int frame = 0; frame < seconds / Scene.FrameTime; frame++)
-            Scene.Step(manager);
+        Scene.Run(manager, seconds);
 
         Camera[] cameras = { manager.CFG_Camera_GameArea_0, manager.CFG_Camera_GameArea_1, manager.CFG_Camera_GameArea_2, manager.CFG_Camera_GameArea_3 };
         for (int i = 0; i < 4; i++)

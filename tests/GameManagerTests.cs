@@ -17,12 +17,6 @@ public class GameManagerTests
     static GameObject[] Players(GameManager manager) => new[] { manager.CFG_Player_0, manager.CFG_Player_1, manager.CFG_Player_2, manager.CFG_Player_3 };
     static GameObject[] SpawnOrigins(GameManager manager) => new[] { manager.CFG_GameArea_0_SpawnOrigin, manager.CFG_GameArea_1_SpawnOrigin, manager.CFG_GameArea_2_SpawnOrigin, manager.CFG_GameArea_3_SpawnOrigin };
 
-    static void StepSeconds(GameManager manager, float seconds)
-    {
-        for (int frame = 0; frame < seconds / Scene.FrameTime; frame++)
-            Scene.Step(manager);
-    }
-
     static void AssertView(Camera camera, float x, float y, float width, float height, float size)
     {
         Assert.Equal((x, y, width, height, size), (camera.rect.x, camera.rect.y, camera.rect.width, camera.rect.height, camera.orthographicSize));
@@ -63,10 +57,10 @@ public class GameManagerTests
     public void UpdateSpawnsMirroredWavesAtTheSpawnRadius()
     {
         GameManager manager = Scene.Build(4);
-        StepSeconds(manager, 0.5f);
+        Scene.Run(manager, 0.5f);
         Assert.All(SpawnOrigins(manager), origin => Assert.Equal(0, origin.transform.childCount));
 
-        StepSeconds(manager, 0.6f);
+        Scene.Run(manager, 0.6f);
         GameObject[] origins = SpawnOrigins(manager);
         Vector3[] offsets = new Vector3[4];
         for (int i = 0; i < 4; i++)
@@ -126,7 +120,7 @@ public class GameManagerTests
     public void PlayerDeathClearsItsScreenWhileTheOthersGoOn()
     {
         GameManager manager = Scene.Build(4);
-        StepSeconds(manager, 2.5f);
+        Scene.Run(manager, 2.5f);
         Transform origin = manager.CFG_GameArea_1_SpawnOrigin.transform;
         GameObject[] mobs = Enumerable.Range(0, origin.childCount).Select(i => origin.GetChild(i).gameObject).ToArray();
         Assert.Equal(2, mobs.Length);
@@ -139,7 +133,7 @@ public class GameManagerTests
         Assert.All(mobs, mob => Assert.Null(mob.transform.parent));
         Assert.Equal(3, manager.GetNumberActiveGameAreas());
 
-        StepSeconds(manager, 2);
+        Scene.Run(manager, 2);
         Assert.All(mobs, mob => Assert.True(mob == null));
         Assert.Equal(0, origin.childCount);
         Assert.Equal(4, manager.CFG_GameArea_0_SpawnOrigin.transform.childCount);
