@@ -84,11 +84,11 @@ namespace UnityEngine
 
         public GameObject(string name)
         {
-            this.name = name;
+            objectName = name;
             ownTransform.gameObject = this;
         }
 
-        public string name { get => objectName; set => objectName = value; }
+        public string name => objectName;
         public Transform transform => ownTransform;
 
         public T AddComponent<T>() where T : Component, new()
