@@ -60,6 +60,10 @@ public class GameManager : MonoBehaviour
         if (Current_ScreenConfiguration != null)
             Current_ScreenConfiguration.Clear();
 
+        // Any count other than 3 or 4 gets the two-screen layout below, so it counts as 2.
+        if (CFG_Number_Of_Screens != 3 && CFG_Number_Of_Screens != 4)
+            CFG_Number_Of_Screens = 2;
+
         // Each list entry is indexed by the Screen_Types value, so it must hold exactly
         // CFG_Number_Of_Screens entries.
         Current_ScreenConfiguration = new List<ScreenCFG>();

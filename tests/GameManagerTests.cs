@@ -141,6 +141,10 @@ public class GameManagerTests
         manager.PlayerDeath(new GameObject("Not a player"));
         Assert.True(manager.Current_ScreenConfiguration[0].ScreenDead);
         Assert.False(manager.Current_ScreenConfiguration[2].ScreenDead);
+
+        manager = Scene.Build(1);
+        manager.PlayerDeath(manager.CFG_Player_1);
+        Assert.True(manager.Current_ScreenConfiguration[1].ScreenDead);
     }
 
     [Fact]
