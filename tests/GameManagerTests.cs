@@ -34,7 +34,7 @@ public class GameManagerTests
         AssertView(cameras[2], 0, 0, 0.5f, 0.5f, 15);
         AssertView(cameras[3], 0.5f, 0, 0.5f, 0.5f, 15);
         Assert.Equal(4, manager.Current_ScreenConfiguration.Count);
-        Assert.All(manager.Current_ScreenConfiguration, screenCFG => Assert.Equal((10f, 1f, 1f, 0, false), (screenCFG.VisionRadius, screenCFG.MobSpeed, screenCFG.SpawnRate, screenCFG.MobKillCount, screenCFG.ScreenDead)));
+        Assert.All(manager.Current_ScreenConfiguration, screenCFG => Assert.Equal((manager.CFG_Default_Screen_VisionRadius, manager.CFG_Default_Screen_MobSpeed, manager.CFG_Default_Screen_SpawnRate, 0, false), (screenCFG.VisionRadius, screenCFG.MobSpeed, screenCFG.SpawnRate, screenCFG.MobKillCount, screenCFG.ScreenDead)));
         Assert.All(Players(manager), player => Assert.False(player.GetComponent<Player>().IsPlayerDead));
 
         manager = Scene.Build(3);
@@ -71,7 +71,7 @@ public class GameManagerTests
             Assert.Equal(screens[i], mob.ScreenType);
             Assert.Equal(manager.GetMobPrefab(mob.MobType).name, mobObject.name);
             offsets[i] = mobObject.transform.position - origins[i].transform.position;
-            Assert.Equal(125, Math.Sqrt(offsets[i].x * offsets[i].x + offsets[i].z * offsets[i].z), 3);
+            Assert.Equal(manager.CFG_MobSpawnRadius, Math.Sqrt(offsets[i].x * offsets[i].x + offsets[i].z * offsets[i].z), 3);
             Assert.Equal(origins[0].transform.GetChild(0).GetComponent<Mob>().MobType, mob.MobType);
         }
         Assert.All(offsets, offset => Assert.Equal(offsets[0].ToString(), offset.ToString()));
