@@ -1,4 +1,4 @@
-// The start: does the engine's part for GameManager. It builds the scene, calls Start once and
+// The example: does the engine's part for GameManager. It builds the scene, calls Start once and
 // Update each frame, then prints what GameManager computed.
 using System;
 using System.Reflection;

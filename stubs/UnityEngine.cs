@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine, which is not on these machines and is not rebuilt: a plain object
-// model with only the members the project and its start call. Nothing is rendered.
+// model with only the members the project and its example call. Nothing is rendered.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -24,7 +24,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Called by the start at the end of each frame: destroyed objects leave their parents and
+        /// Called by the example at the end of each frame: destroyed objects leave their parents and
         /// compare equal to null from then on.
         /// </summary>
         public static void EndFrame()
@@ -212,7 +212,7 @@ namespace UnityEngine
         static float currentTime;
 
         /// <summary>
-        /// Seconds since the scene started; the start advances it each frame.
+        /// Seconds since the scene started; the example advances it each frame.
         /// </summary>
         public static float time { get => currentTime; set => currentTime = value; }
     }

@@ -6,7 +6,7 @@ using UnityStandardAssets.Utility;
 using Xunit;
 
 /// <summary>
-/// Each test builds its scene and steps frames through the start's Scene. The engine's time and
+/// Each test builds its scene and steps frames through the example's Scene. The engine's time and
 /// Singleton are static, so the tests of this one class run one after another.
 /// </summary>
 public class GameManagerTests
